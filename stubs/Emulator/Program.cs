@@ -41,7 +41,7 @@ namespace Emulator
                 Draw();
                 var line = Console.ReadLine();
                 if (line == null) return Close();
-                var words = line.Trim().Split(new[] { ' ' }, 3);
+                var words = line.Trim().Split(new[] { ' ' }, 2);
                 try
                 {
                     if (words[0] == "back" && !app.RootFrame.CanGoBack) return Close();
@@ -64,8 +64,10 @@ namespace Emulator
             switch (words[0])
             {
                 case "tap":
-                    var index = words.Length > 2 ? int.Parse(words[2]) - 1 : 0;
-                    var button = shown.Concat(Popups()).OfType<ButtonBase>().Where(b => !(b is RadioButton) && Named(b, words[1])).ElementAtOrDefault(index);
+                    var name = words[1];
+                    int index = 1, space = name.LastIndexOf(' ');
+                    if (space > 0 && int.TryParse(name.Substring(space + 1), out index)) name = name.Substring(0, space);
+                    var button = shown.Concat(Popups()).OfType<ButtonBase>().Where(b => !(b is RadioButton) && Named(b, name)).ElementAtOrDefault(Math.Max(index, 1) - 1);
                     if (button == null) break;
                     Focus(null);
                     button.OnClick();
@@ -77,10 +79,11 @@ namespace Emulator
                     radio.IsChecked = true;
                     break;
                 case "type":
-                    var box = shown.OfType<TextBox>().FirstOrDefault(t => t.Name == words[1]);
+                    var typed = words[1].Split(new[] { ' ' }, 2);
+                    var box = shown.OfType<TextBox>().FirstOrDefault(t => t.Name == typed[0]);
                     if (box == null) break;
                     Focus(box);
-                    box.Text = words.Length > 2 ? words[2] : string.Empty;
+                    box.Text = typed.Length > 1 ? typed[1] : string.Empty;
                     break;
                 case "swipe":
                     Panorama().SelectedIndex = int.Parse(words[1]);
