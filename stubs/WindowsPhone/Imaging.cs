@@ -25,11 +25,9 @@ namespace System.Windows.Media.Imaging
         public void SetSource(Stream streamSource)
         {
             streamSource.Seek(0, SeekOrigin.Begin);
-            using (var bitmap = SKBitmap.Decode(streamSource))
-            {
-                PixelWidth = bitmap.Width;
-                PixelHeight = bitmap.Height;
-            }
+            var info = SKBitmap.DecodeBounds(Microsoft.Phone.PictureDecoder.ReadAll(streamSource));
+            PixelWidth = info.Width;
+            PixelHeight = info.Height;
         }
     }
 
@@ -64,7 +62,7 @@ namespace Microsoft.Phone
         // Decodes a JPEG and scales it down to fit maxPixelWidth x maxPixelHeight, keeping its aspect.
         public static System.Windows.Media.Imaging.WriteableBitmap DecodeJpeg(Stream source, int maxPixelWidth, int maxPixelHeight)
         {
-            var bitmap = SKBitmap.Decode(source);
+            var bitmap = SKBitmap.Decode(ReadAll(source));
             var scale = Math.Min(1, Math.Min((double)maxPixelWidth / bitmap.Width, (double)maxPixelHeight / bitmap.Height));
             if (scale < 1)
             {
@@ -74,6 +72,14 @@ namespace Microsoft.Phone
                 bitmap = scaled;
             }
             return new System.Windows.Media.Imaging.WriteableBitmap(bitmap);
+        }
+
+        // SkiaSharp closes a stream that it reads; the phone leaves it open for the app.
+        internal static byte[] ReadAll(Stream source)
+        {
+            var copy = new MemoryStream();
+            source.CopyTo(copy);
+            return copy.ToArray();
         }
     }
 }

@@ -239,8 +239,7 @@ namespace System.Windows.Data
             var value = Source ?? element.DataContext;
             foreach (var step in steps)
             {
-                if (value == null) return null;
-                value = value.GetType().GetProperty(step).GetValue(value);
+                value = value?.GetType().GetProperty(step)?.GetValue(value);
             }
             return value;
         }
@@ -254,8 +253,9 @@ namespace System.Windows.Data
         {
             var steps = Steps;
             var owner = Follow(element, steps.Take(steps.Length - 1).ToArray());
-            value = steps.Length == 0 ? owner : owner?.GetType().GetProperty(steps.Last()).GetValue(owner);
-            return owner != null;
+            var property = steps.Length == 0 ? null : owner?.GetType().GetProperty(steps.Last());
+            value = steps.Length == 0 ? owner : property?.GetValue(owner);
+            return owner != null && (steps.Length == 0 || property != null);
         }
 
         internal void SetValue(FrameworkElement element, object value)
