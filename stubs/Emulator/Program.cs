@@ -132,7 +132,7 @@ namespace Emulator
         {
             Focus(null);
             var page = (PhoneApplicationPage)app.RootFrame.Content;
-            page.OnNavigatedFrom(new NavigationEventArgs(null, null));
+            page.OnNavigatedFrom(new NavigationEventArgs());
             PhoneApplicationService.Current.OnClosing();
             return 0;
         }

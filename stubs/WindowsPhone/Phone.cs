@@ -16,25 +16,15 @@ namespace System.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri)
-        {
-            Content = content;
-            Uri = uri;
-        }
-
-        public object Content { get; private set; }
-        public Uri Uri { get; private set; }
     }
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri, Exception exception)
+        public NavigationFailedEventArgs(Exception exception)
         {
-            Uri = uri;
             Exception = exception;
         }
 
-        public Uri Uri { get; private set; }
         public Exception Exception { get; private set; }
         public bool Handled { get; set; }
     }
@@ -81,8 +71,7 @@ namespace Microsoft.Phone.Controls
     public class PhoneApplicationFrame : ContentControl
     {
         private static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
-        private readonly Stack<KeyValuePair<PhoneApplicationPage, Uri>> backStack = new Stack<KeyValuePair<PhoneApplicationPage, Uri>>();
-        private Uri current;
+        private readonly Stack<PhoneApplicationPage> backStack = new Stack<PhoneApplicationPage>();
 
         public event EventHandler<NavigationEventArgs> Navigated;
         public event EventHandler<NavigationFailedEventArgs> NavigationFailed;
@@ -100,15 +89,15 @@ namespace Microsoft.Phone.Controls
             {
                 if (stream == null)
                 {
-                    var args = new NavigationFailedEventArgs(source, new InvalidOperationException("No XAML was found at the location '" + source + "'."));
+                    var args = new NavigationFailedEventArgs(new InvalidOperationException("No XAML was found at the location '" + source + "'."));
                     NavigationFailed?.Invoke(this, args);
                     if (!args.Handled) throw args.Exception;
                     return false;
                 }
                 var type = assembly.GetType((string)XDocument.Load(stream).Root.Attribute(X + "Class"));
                 var page = (PhoneApplicationPage)Activator.CreateInstance(type, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DoNotWrapExceptions, null, null, null);
-                if (Content != null) backStack.Push(new KeyValuePair<PhoneApplicationPage, Uri>((PhoneApplicationPage)Content, current));
-                Show(page, source);
+                if (Content != null) backStack.Push((PhoneApplicationPage)Content);
+                Show(page);
                 return true;
             }
         }
@@ -116,18 +105,16 @@ namespace Microsoft.Phone.Controls
         // Returns to the same instance of the page before.
         public void GoBack()
         {
-            var previous = backStack.Pop();
-            Show(previous.Key, previous.Value);
+            Show(backStack.Pop());
         }
 
-        private void Show(PhoneApplicationPage page, Uri uri)
+        private void Show(PhoneApplicationPage page)
         {
-            var args = new NavigationEventArgs(page, uri);
+            var args = new NavigationEventArgs();
             (Content as PhoneApplicationPage)?.OnNavigatedFrom(args);
             page.NavigationService = new NavigationService(this);
             page.Parent = this;
             Content = page;
-            current = uri;
             Navigated?.Invoke(this, args);
             page.OnNavigatedTo(args);
         }
@@ -152,9 +139,8 @@ namespace Microsoft.Phone.Controls
             set
             {
                 if (selectedIndex == value) return;
-                var removed = Items[selectedIndex];
                 selectedIndex = value;
-                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(new[] { removed }, new[] { Items[value] }));
+                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
             }
         }
 
@@ -174,7 +160,6 @@ namespace Microsoft.Phone.Controls
     public class WebBrowser : FrameworkElement
     {
         public Uri Source { get; set; }
-        public bool IsScriptEnabled { get; set; }
 
         public void Navigate(Uri uri)
         {
