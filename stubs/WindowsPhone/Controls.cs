@@ -190,11 +190,47 @@ namespace System.Windows.Controls.Primitives
 
 namespace System.Windows.Media.Animation
 {
-    public class Storyboard
+    public abstract class Timeline
     {
-        // There is no animation here.
+        internal string TargetName, TargetProperty;
+    }
+
+    // There is no animation here: Begin sets, at once, each animation's target to its last key frame's value.
+    public class Storyboard : Timeline
+    {
+        // The page that holds the storyboard, where its targets are found by name.
+        internal FrameworkElement Root;
+
+        public List<Timeline> Children { get; } = new List<Timeline>();
+
+        public static void SetTargetName(Timeline element, string name)
+        {
+            element.TargetName = name;
+        }
+
+        public static void SetTargetProperty(Timeline element, string path)
+        {
+            element.TargetProperty = path;
+        }
+
         public void Begin()
         {
+            foreach (var animation in Children.OfType<ObjectAnimationUsingKeyFrames>())
+            {
+                var target = Root.Names[animation.TargetName];
+                var property = target.GetType().GetProperty(animation.TargetProperty);
+                property.SetValue(target, XamlLoader.ConvertTo(animation.KeyFrames.Last().Value, property.PropertyType));
+            }
         }
+    }
+
+    public class ObjectAnimationUsingKeyFrames : Timeline
+    {
+        public List<DiscreteObjectKeyFrame> KeyFrames { get; } = new List<DiscreteObjectKeyFrame>();
+    }
+
+    public class DiscreteObjectKeyFrame
+    {
+        public object Value { get; set; }
     }
 }

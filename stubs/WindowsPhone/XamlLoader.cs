@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Data;
+using System.Windows.Media.Animation;
 using System.Xml.Linq;
 
 namespace System.Windows
@@ -23,15 +24,20 @@ namespace System.Windows
 
         internal static object Create(XElement markup, object root, FrameworkElement parent)
         {
-            var ns = markup.Name.NamespaceName;
-            var namespaces = ns.StartsWith("clr-namespace:") ? new[] { ns.Substring(14).Split(';')[0] } : DefaultNamespaces;
-            var type = namespaces.SelectMany(n => new[] { typeof(XamlLoader).Assembly, root.GetType().Assembly }
-                    .Select(a => a.GetType(n + "." + markup.Name.LocalName)))
-                .FirstOrDefault(t => t != null);
+            var type = FindType(markup.Name, root);
             if (type == null) throw new InvalidOperationException("The stand-in has no element " + markup.Name);
             var created = Activator.CreateInstance(type, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DoNotWrapExceptions, null, null, null);
             Fill(created, markup, root, parent);
             return created;
+        }
+
+        private static Type FindType(XName name, object root)
+        {
+            var ns = name.NamespaceName;
+            var namespaces = ns.StartsWith("clr-namespace:") ? new[] { ns.Substring(14).Split(';')[0] } : DefaultNamespaces;
+            return namespaces.SelectMany(n => new[] { typeof(XamlLoader).Assembly, root.GetType().Assembly }
+                    .Select(a => a.GetType(n + "." + name.LocalName)))
+                .FirstOrDefault(t => t != null);
         }
 
         private static void Fill(object target, XElement markup, object root, FrameworkElement parent)
@@ -46,6 +52,7 @@ namespace System.Windows
                 template.Root = root;
                 return;
             }
+            if (target is Storyboard) ((Storyboard)target).Root = (FrameworkElement)root;
             foreach (var attribute in markup.Attributes().Where(a => !a.IsNamespaceDeclaration))
             {
                 var name = attribute.Name.LocalName;
@@ -54,7 +61,15 @@ namespace System.Windows
                     if (element != null) element.Name = attribute.Value;
                     if (root is FrameworkElement) ((FrameworkElement)root).Names[attribute.Value] = target;
                 }
-                if (attribute.Name.Namespace == X || name.Contains('.')) continue;
+                if (attribute.Name.Namespace == X) continue;
+                if (name.Contains('.'))
+                {
+                    // An attached property, as Storyboard.TargetName: its owner's static Set method, where it has one.
+                    var dot = name.IndexOf('.');
+                    var setter = FindType(XName.Get(name.Substring(0, dot), attribute.Name.NamespaceName), root)?.GetMethod("Set" + name.Substring(dot + 1));
+                    setter?.Invoke(null, new[] { target, ConvertTo(attribute.Value, setter.GetParameters()[1].ParameterType) });
+                    continue;
+                }
                 var evt = target.GetType().GetEvent(name);
                 if (evt != null)
                 {
@@ -100,7 +115,7 @@ namespace System.Windows
 
         private static void AddChild(object target, object child)
         {
-            var children = (target.GetType().GetProperty("Children") ?? target.GetType().GetProperty("Items"))?.GetValue(target) as IList;
+            var children = (target.GetType().GetProperty("Children") ?? target.GetType().GetProperty("Items") ?? target.GetType().GetProperty("KeyFrames"))?.GetValue(target) as IList;
             if (children != null) children.Add(child);
             else target.GetType().GetProperty("Content").SetValue(target, child);
         }
