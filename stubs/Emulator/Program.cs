@@ -83,7 +83,7 @@ namespace Emulator
                     var box = shown.OfType<TextBox>().FirstOrDefault(t => t.Name == typed[0]);
                     if (box == null) break;
                     Focus(box);
-                    box.Text = typed.Length > 1 ? typed[1] : string.Empty;
+                    if (typed.Length > 1) box.Text = typed[1];
                     break;
                 case "swipe":
                     Panorama().SelectedIndex = int.Parse(words[1]);
@@ -93,7 +93,7 @@ namespace Emulator
                     app.RootFrame.GoBack();
                     break;
                 default:
-                    Console.WriteLine("Commands: tap NAME [N], type NAME TEXT, check NAME, swipe N, back");
+                    Console.WriteLine("Commands: tap NAME [N], type NAME [TEXT], check NAME, swipe N, back");
                     break;
             }
         }

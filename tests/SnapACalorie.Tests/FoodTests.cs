@@ -22,12 +22,25 @@ namespace SnapACalorie.Tests
         [Fact]
         public void AddingFromTheCameraListsTheFoodAndUpdatesTotalsAndTile()
         {
-            var phone = new Phone().Run(Steps(SettingsThenFood, Phone.AddFood(Photo), new[] { "swipe 0" }));
+            var phone = new Phone().Run(Steps(SettingsThenFood, Phone.AddFood(Photo), new[] { "swipe 0", "swipe 1", "tap btnAddNewItem" }));
 
-            Assert.Contains("[image 400x300]", phone.Screens[phone.Screens.Length - 3]);
-            Assert.Contains("food\n" + Food250 + "(ADD)\n", phone.Screens[phone.Screens.Length - 2]);
-            Assert.Contains("today eaten\n250\ntoday remaining\n2009\n", phone.LastScreen);
-            Assert.Contains("tile: 2009 cal | ApplicationIcons//PinIconBackTile_1.png", phone.LastScreen);
+            Assert.Contains("[image 400x300]", phone.Screens[phone.Screens.Length - 5]);
+            Assert.Contains("food\n" + Food250 + "(ADD)\n", phone.Screens[phone.Screens.Length - 4]);
+            Assert.Contains("today eaten\n250\ntoday remaining\n2009\n", phone.Screens[phone.Screens.Length - 3]);
+            Assert.Contains("tile: 2009 cal | ApplicationIcons//PinIconBackTile_1.png", phone.Screens[phone.Screens.Length - 3]);
+            Assert.DoesNotContain("(ADD)", phone.Screens[phone.Screens.Length - 3]);
+            Assert.Contains("(ADD)", phone.Screens[phone.Screens.Length - 2]);
+            Assert.Contains("(CAMERA)", phone.LastScreen);
+        }
+
+        [Fact]
+        public void FocusingOneEnergyBoxConvertsTheOthersValueAndBackToTheOriginal()
+        {
+            var phone = new Phone().Run(Steps(SettingsThenFood, new[] { "tap btnAddNewItem", "type tbCalories 100", "type tbKilojoules", "type tbCalories", "tap btnAddFromPictures", Photo, "tap btnSave" }));
+
+            Assert.Contains("( ) Calories\n[tbCalories: 0]\n(o) Kilojoules\n[tbKilojoules: 419]\n", phone.Screens[phone.Screens.Length - 4]);
+            Assert.Contains("(o) Calories\n[tbCalories: 100]\n( ) Kilojoules\n[tbKilojoules: 0]\n", phone.Screens[phone.Screens.Length - 3]);
+            Assert.Contains("[image 180x180]\n100\n(+)", phone.LastScreen);
         }
 
         [Fact]
