@@ -90,12 +90,14 @@ namespace System.Windows.Controls
 
         public string GroupName { get; set; }
 
-        // Checking one first unchecks the others of its group on the page, then checks it.
+        // Checking one first unchecks the others of its group on the page, then checks it; as on the phone,
+        // setting the value that it already has changes nothing and writes nothing back.
         public bool? IsChecked
         {
             get { return isChecked; }
             set
             {
+                if (value == isChecked) return;
                 if (value == true && !Refreshing)
                 {
                     var root = (FrameworkElement)this;
