@@ -1,3 +1,4 @@
+using System.Globalization;
 using taldeTor.SnapACalorie.ViewModels;
 using Xunit;
 
@@ -81,9 +82,41 @@ namespace SnapACalorie.Tests
         }
 
         [Fact]
+        public void TheActivityFactorReadsAlikeInACommaCultureAndFallsBackTo1Point2()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(2588.52, Person(true, "180", "5,9", false, "1.375", false, false).AllowedEnergyInCal, 6);
+                Assert.Equal(2259.072, Person(true, "180", "5,9", false, "", false, false).AllowedEnergyInCal, 6);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void TheCheckedExerciseSetsTheFactorWhenTheOtherIsUncheckedAfterIt()
+        {
+            var settings = new AppSettings();
+            settings.Exercise3 = false;
+            settings.Exercise0 = true;
+
+            settings.Exercise3 = true;
+            settings.Exercise0 = false;
+
+            Assert.Equal("1.375", settings.MyActivityFactor);
+        }
+
+        [Fact]
         public void WeightAndHeightConvertBetweenPoundsAndKilograms()
         {
             var settings = Person(true, "180", "5.9", false, "1.2", false, false);
+
+            settings.UomWeightLbs = false;
+            Assert.Equal(("82", "1.80"), (settings.MyWeight, settings.MyHeight));
 
             settings.UomWeightLbs = false;
             Assert.Equal(("82", "1.80"), (settings.MyWeight, settings.MyHeight));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Windows.Data;
@@ -316,8 +317,9 @@ namespace taldeTor.SnapACalorie.ViewModels
                         else           BMR =  66 + (13.7 * weight)  + (5    * height) - (6.8 * Age);
                     }
 
-                    double _factor = 1.2;
-                    double.TryParse(this.MyActivityFactor, out _factor);
+                    double _factor;
+                    // Stored as "1.375" by the exercise options, or in the phone's culture by the text box
+                    if (!double.TryParse(this.MyActivityFactor.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out _factor)) _factor = 1.2;
 
                     energy = BMR * _factor;
 
@@ -426,7 +428,7 @@ namespace taldeTor.SnapACalorie.ViewModels
                 {
                     // Doing it here updates the Basal Metabolic Rate unit (Joules or Calories)
                     // as it is based on the MyActivityFactor property
-                    MyActivityFactor = DEFAULT_ACTIVITYFACTOR; // 1.2
+                    if (value) MyActivityFactor = DEFAULT_ACTIVITYFACTOR; // 1.2
                     Save();
                 }
             }
@@ -446,7 +448,7 @@ namespace taldeTor.SnapACalorie.ViewModels
                 {
                     // Doing it here updates the Basal Metabolic Rate unit (Joules or Calories)
                     // as it is based on the MyActivityFactor property
-                    MyActivityFactor = "1.375";
+                    if (value) MyActivityFactor = "1.375";
                     Save();
                 }
             }
@@ -466,7 +468,7 @@ namespace taldeTor.SnapACalorie.ViewModels
                 {
                     // Doing it here updates the Basal Metabolic Rate unit (Joules or Calories)
                     // as it is based on the MyActivityFactor property
-                    MyActivityFactor = "1.55";
+                    if (value) MyActivityFactor = "1.55";
                     Save();
                 }
             }
@@ -486,7 +488,7 @@ namespace taldeTor.SnapACalorie.ViewModels
                 {
                     // Doing it here updates the Basal Metabolic Rate unit (Joules or Calories)
                     // as it is based on the MyActivityFactor property
-                    MyActivityFactor = "1.725";
+                    if (value) MyActivityFactor = "1.725";
                     Save();
                 }
             }
@@ -506,7 +508,7 @@ namespace taldeTor.SnapACalorie.ViewModels
                 {
                     // Doing it here updates the Basal Metabolic Rate unit (Joules or Calories)
                     // as it is based on the MyActivityFactor property
-                    MyActivityFactor = "1.9";
+                    if (value) MyActivityFactor = "1.9";
                     Save();
                 }
             }
@@ -583,7 +585,7 @@ namespace taldeTor.SnapACalorie.ViewModels
             if (_Settings.Contains(Key))
             {
                 // Value changed
-                if (_Settings[Key] != value)
+                if (!Equals(_Settings[Key], value))
                 {
                     _Settings[Key] = value;
                     valueChanged = true;
