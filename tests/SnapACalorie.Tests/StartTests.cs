@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace SnapACalorie.Tests
@@ -54,10 +55,10 @@ namespace SnapACalorie.Tests
         [Fact]
         public void AnExceptionInAHandlerOpensTheErrorPopupAndTheAppGoesOn()
         {
-            var phone = new Phone().Run("swipe 1", "tap btnAddNewItem", "type tbKilojoules 12.5", "tap btnSave", "tap btnClose", "tap btnCancel");
+            var phone = new Phone().Run("swipe 1", "tap btnAddNewItem", "tap bnAddFromCamera", Path.GetTempFileName(), "tap btnClose", "tap btnCancel");
 
-            Assert.Contains("(SAVE)\n(CANCEL)\n(NUTRITION)\nSUBMIT ERROR\n(SUBMIT ERROR)\n(CLOSE)\n", phone.Screens[4]);
-            Assert.DoesNotContain("(CLOSE)", phone.Screens[5]);
+            Assert.Contains("(SAVE)\n(CANCEL)\n(NUTRITION)\nSUBMIT ERROR\n(SUBMIT ERROR)\n(CLOSE)\n", phone.Screens[3]);
+            Assert.DoesNotContain("(CLOSE)", phone.Screens[4]);
             Assert.Contains("food", phone.LastScreen);
             Assert.Equal(0, phone.ExitCode);
         }

@@ -72,14 +72,15 @@ namespace taldeTor.SnapACalorie.Views
                 // Validation
                 if (this.tbKilojoules.Text != string.Empty)
                 {
-                    energy = (int.Parse(this.tbKilojoules.Text) * ViewModels.AppSettings.KJTOCAL);
+                    double.TryParse(this.tbKilojoules.Text, out energy);
+                    energy = (energy * ViewModels.AppSettings.KJTOCAL);
                 }
             }
             else
             {
                 if (this.tbCalories.Text != string.Empty)
                 {
-                    energy = int.Parse(this.tbCalories.Text);
+                    double.TryParse(this.tbCalories.Text, out energy);
                 }
             }
 
@@ -122,15 +123,16 @@ namespace taldeTor.SnapACalorie.Views
             this.rbCalories.IsChecked = true;
 
             // Get the value in kj if any
-            double kjValue = Convert.ToDouble(tbKilojoules.Text);
+            double kjValue = 0;
+            double.TryParse(tbKilojoules.Text, out kjValue);
 
             // If the value is greater than zero get the calorie reading from it
             if (kjValue > 0)
             {
                 // Want to do conversation only once when the user inputs valid kj values and
                 // tabs to calories. Anymore back and forth, we just pass in the original values instead
-                // to maintain accuracy.
-                if (_OriginalCAL == 0)
+                // to maintain accuracy, unless the kj value was changed since.
+                if (_OriginalCAL == 0 || Math.Round(_OriginalCAL * ViewModels.AppSettings.CALTOKJ) != kjValue)
                 {
                     this.tbCalories.Text = Math.Round(kjValue * ViewModels.AppSettings.KJTOCAL).ToString();
                 }
@@ -152,15 +154,16 @@ namespace taldeTor.SnapACalorie.Views
             this.rbKilojoules.IsChecked = true;
 
             // Get the value in cal if any
-            double calValue = Convert.ToDouble(tbCalories.Text);
+            double calValue = 0;
+            double.TryParse(tbCalories.Text, out calValue);
 
             // If the value is greater than zero get the kilojoules reading from it
             if (calValue > 0)
             {
                 // Want to do conversation only once when the user inputs valid cal values and
                 // tabs to kj. Anymore back and forth, we just pass in the original values instead
-                // to maintain accuracy.
-                if (_OriginalKJ == 0)
+                // to maintain accuracy, unless the cal value was changed since.
+                if (_OriginalKJ == 0 || Math.Round(_OriginalKJ * ViewModels.AppSettings.KJTOCAL) != calValue)
                 {
                     this.tbKilojoules.Text = Math.Round(calValue * ViewModels.AppSettings.CALTOKJ).ToString();
                 }
@@ -182,14 +185,14 @@ namespace taldeTor.SnapACalorie.Views
             if (tbCalories.Text == string.Empty)
                 tbCalories.Text = "0";
             else
-                this._OriginalCAL = Convert.ToDouble(tbCalories.Text);
+                double.TryParse(tbCalories.Text, out this._OriginalCAL);
         }
         private void tbKilojoules_LostFocus(object sender, RoutedEventArgs e)
         {
             if (tbKilojoules.Text == string.Empty)
                 tbKilojoules.Text = "0";
             else
-                this._OriginalKJ = Convert.ToDouble(tbKilojoules.Text);
+                double.TryParse(tbKilojoules.Text, out this._OriginalKJ);
 
         }
         private void btnNutrition_Click(object sender, RoutedEventArgs e)
