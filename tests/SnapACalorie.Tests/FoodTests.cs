@@ -37,19 +37,20 @@ namespace SnapACalorie.Tests
         public void FocusingOneEnergyBoxConvertsTheOthersValueAndBackToTheOriginal()
         {
             var phone = new Phone().Run(Steps(SettingsThenFood, new[] { "tap btnAddNewItem", "type tbCalories 100", "type tbKilojoules", "type tbCalories",
-                "type tbKilojoules 500", "type tbCalories", "tap btnAddFromPictures", Photo, "tap btnSave" }));
+                "type tbKilojoules 500", "type tbCalories", "type tbCalories 200", "type tbKilojoules", "tap btnAddFromPictures", Photo, "tap btnSave" }));
 
-            Assert.Contains("( ) Calories\n[tbCalories: 0]\n(o) Kilojoules\n[tbKilojoules: 419]\n", phone.Screens[phone.Screens.Length - 6]);
-            Assert.Contains("(o) Calories\n[tbCalories: 100]\n( ) Kilojoules\n[tbKilojoules: 0]\n", phone.Screens[phone.Screens.Length - 5]);
-            Assert.Contains("(o) Calories\n[tbCalories: 119]\n( ) Kilojoules\n[tbKilojoules: 0]\n", phone.Screens[phone.Screens.Length - 3]);
-            Assert.Contains("[image 180x180]\n119\n(+)", phone.LastScreen);
+            Assert.Contains("( ) Calories\n[tbCalories: 0]\n(o) Kilojoules\n[tbKilojoules: 419]\n", phone.Screens[phone.Screens.Length - 8]);
+            Assert.Contains("(o) Calories\n[tbCalories: 100]\n( ) Kilojoules\n[tbKilojoules: 0]\n", phone.Screens[phone.Screens.Length - 7]);
+            Assert.Contains("(o) Calories\n[tbCalories: 119]\n( ) Kilojoules\n[tbKilojoules: 0]\n", phone.Screens[phone.Screens.Length - 5]);
+            Assert.Contains("( ) Calories\n[tbCalories: 0]\n(o) Kilojoules\n[tbKilojoules: 837]\n", phone.Screens[phone.Screens.Length - 3]);
+            Assert.Contains("[image 180x180]\n200\n(+)", phone.LastScreen);
         }
 
         [Fact]
         public void TextInTheEnergyBoxesAsksForAValueAndADecimalIsSaved()
         {
             var phone = new Phone().Run(Steps(SettingsThenFood, new[] { "tap btnAddNewItem", "tap btnAddFromPictures", Photo, "type tbKilojoules abc", "type tbCalories",
-                "type tbCalories abc", "tap btnSave", "ok", "type tbCalories 99.6", "tap btnSave" }));
+                "type tbCalories abc", "type tbKilojoules abc", "tap btnSave", "ok", "type tbCalories 99.6", "tap btnSave" }));
 
             Assert.DoesNotContain("SUBMIT ERROR", phone.Output);
             Assert.Contains("[message] Value required: Please enter a value for Kilojoules or Calories. (ok)", phone.Output);
