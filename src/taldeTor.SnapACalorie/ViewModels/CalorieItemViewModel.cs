@@ -131,8 +131,8 @@ namespace taldeTor.SnapACalorie.ViewModels {
                 double.TryParse(AppSettings.MyHeight, out height);
                 
                 if (!AppSettings.UomWeightKgs) {
-                    mass = Math.Round(mass * 0.45359237, 1);
-                    height = Math.Round(height * 0.3048, 2);
+                    mass = Math.Round(mass * AppSettings.LBSTOKG, 1);
+                    height = Math.Round(height * AppSettings.FTTOMT, 2);
                 }
 
                 var bmi = mass / (height * height);
@@ -493,7 +493,7 @@ namespace taldeTor.SnapACalorie.ViewModels {
             // show the remaining energy in kJ when the user has chosen kJ
             int remainingCalories;
             if (App.ViewModel.AppSettings.UomEnergyKj) {
-                remainingCalories = Convert.ToInt32(Math.Round(TotalDayRemaining * 4.1868));
+                remainingCalories = Convert.ToInt32(Math.Round(TotalDayRemaining * AppSettings.CALTOKJ));
             }
             else {
                 remainingCalories = Convert.ToInt32(TotalDayRemaining);
