@@ -313,11 +313,10 @@ namespace taldeTor.SnapACalorie.ViewModels {
         public void LoadData() {
             if (!IsDataLoaded) {
                 CalorieItemModel = new ObservableCollection<CalorieItem>(
-                    CalorieItemDB.CalorieItems.Cast<CalorieItem>()
-                        .Select(item => item));
+                    CalorieItemDB.CalorieItems);
 
                 CalorieCountModel = new ObservableCollection<CalorieCount>(
-                    CalorieItemDB.CalorieCountItems.Cast<CalorieCount>()
+                    CalorieItemDB.CalorieCountItems
                         .Where(item => item.DateStamp.DayOfYear == DateTime.Now.DayOfYear
                         && item.DateStamp.Year == DateTime.Now.Year));
 
@@ -358,7 +357,7 @@ namespace taldeTor.SnapACalorie.ViewModels {
                        Math.Floor(DateTime.Now.DayOfYear / 7.0) 
                        && i.DateStamp.Year == DateTime.Now.Year
                        && i.TotalCalories > 0
-                       ).GroupBy(p => (double?)p.DateStamp.DayOfYear).Count();
+                       ).GroupBy(p => p.DateStamp.DayOfYear).Count();
 
                 _WeekDaysCount = totalDaysCountThisWeek == 0 ? 1 : totalDaysCountThisWeek;
 
@@ -366,7 +365,7 @@ namespace taldeTor.SnapACalorie.ViewModels {
                     i.DateStamp.Month == DateTime.Now.Month
                     && i.DateStamp.Year == DateTime.Now.Year
                     && i.TotalCalories > 0
-                    ).GroupBy(p => (double?)p.DateStamp.DayOfYear).Count();
+                    ).GroupBy(p => p.DateStamp.DayOfYear).Count();
 
                 _MonthDaysCount = totalDaysCountThisMonth == 0 ? 1 : totalDaysCountThisMonth;
 
@@ -496,7 +495,7 @@ namespace taldeTor.SnapACalorie.ViewModels {
                 remainingCalories = Convert.ToInt32(Math.Round(TotalDayRemaining * AppSettings.CALTOKJ));
             }
             else {
-                remainingCalories = Convert.ToInt32(TotalDayRemaining);
+                remainingCalories = TotalDayRemaining;
             }
 
             Uri tileImage;
