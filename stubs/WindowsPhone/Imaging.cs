@@ -83,11 +83,3 @@ namespace Microsoft.Phone
         }
     }
 }
-
-namespace Microsoft.Xna.Framework.Media
-{
-    // The phone's picture library; the app creates it and calls nothing on it.
-    public class MediaLibrary
-    {
-    }
-}

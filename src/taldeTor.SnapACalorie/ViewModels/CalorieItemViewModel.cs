@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone;
-using Microsoft.Xna.Framework.Media;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using taldeTor.SnapACalorie.Resources;
@@ -593,14 +592,11 @@ namespace taldeTor.SnapACalorie.ViewModels {
                 ImageForSave = imageStream.ToArray();
 
                 // This is the byte array our image is in.
-                var imageData = imageStream.ToArray();
-
-                return imageData;
+                return imageStream.ToArray();
             }
         }
 
         private byte[] GetByteFromImagePath(string imagePath) {
-            var mediaLibrary = new MediaLibrary();
             var uri = new Uri(imagePath, UriKind.Relative);
             var resource = Application.GetResourceStream(uri);
 
