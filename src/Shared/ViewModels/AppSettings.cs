@@ -317,11 +317,11 @@ namespace taldeTor.SnapACalorie.ViewModels
                         else           BMR =  66 + (13.7 * weight)  + (5    * height) - (6.8 * Age);
                     }
 
-                    double _factor;
+                    double factor;
                     // Stored as "1.375" by the exercise options, or in the phone's culture by the text box
-                    if (!double.TryParse(this.MyActivityFactor.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out _factor)) _factor = 1.2;
+                    if (!double.TryParse(this.MyActivityFactor.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out factor)) factor = 1.2;
 
-                    energy = BMR * _factor;
+                    energy = BMR * factor;
 
                     // Lose weight
                     if (GoalLose)

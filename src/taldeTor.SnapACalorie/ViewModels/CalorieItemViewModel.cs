@@ -489,12 +489,12 @@ namespace taldeTor.SnapACalorie.ViewModels {
             var tile = ShellTile.ActiveTiles.First();
 
             // show the remaining energy in kJ when the user has chosen kJ
-            int remainingCalories;
+            int remainingEnergy;
             if (App.ViewModel.AppSettings.UomEnergyKj) {
-                remainingCalories = Convert.ToInt32(Math.Round(TotalDayRemaining * AppSettings.CALTOKJ));
+                remainingEnergy = Convert.ToInt32(Math.Round(TotalDayRemaining * AppSettings.CALTOKJ));
             }
             else {
-                remainingCalories = TotalDayRemaining;
+                remainingEnergy = TotalDayRemaining;
             }
 
             Uri tileImage;
@@ -507,7 +507,7 @@ namespace taldeTor.SnapACalorie.ViewModels {
             var tileData = new StandardTileData() {
                 BackgroundImage = tileImage,
                 BackBackgroundImage = new Uri("Background.png", UriKind.Relative),
-                BackContent = string.Format("{0} {1}", remainingCalories, AppSettings.EnergyUom.ToLower())
+                BackContent = string.Format("{0} {1}", remainingEnergy, AppSettings.EnergyUom.ToLower())
             };
 
             tile.Update(tileData);
